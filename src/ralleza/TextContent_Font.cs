@@ -1,0 +1,36 @@
+using System;
+using System.Collections.Generic;
+using System.Xml.Linq;
+
+namespace ralleza{
+    [Serializable]
+    public class TextContent_Font{
+        public string RefersToID;
+
+        public TextContent_Font(string refersToID){
+            RefersToID = refersToID;
+        }
+        public TextContent_Font(XElement RootElement){
+            XAttribute XA = RootElement.Attribute("RefersToID");
+            if (XA != null)
+            {
+                RefersToID = XA.Value.ToString();
+            }
+        }
+        public XElement GetXElement()
+        {
+            if (RefersToID != null)
+            {
+                List<object> L = new List<object>();
+
+                XAttribute XA;
+                XA = new XAttribute("RefersToID", RefersToID);
+                L.Add(XA);
+
+                return new XElement("Font", L);
+            }
+            else
+                return null;
+        }
+    }
+}
