@@ -23,6 +23,12 @@ namespace LabelDesigner
         public MainWindow()
         {
             InitializeComponent();
+            string[] args = Environment.GetCommandLineArgs();
+            int wss = Array.IndexOf(args, "wss");
+            if (wss >= 0 && wss + 1 < args.Length)
+            {
+                saveFileName = args[wss + 1];
+            }
             labelSelectionView.mainWindow = this;
             labelStripView.mainWindow = this;
             buttonOpen.Content = Localization.getString("OPEN", App.sLanguage);

@@ -51,7 +51,7 @@ namespace LabelDesigner
             labelHeight.Content = Localization.getString("HEIGHT", App.sLanguage);
             labelLabelWidth.Content = Localization.getString("WIDTH", App.sLanguage);
             labelDistanceBottom.Content = Localization.getString("DISTANCE_BOTTOM", App.sLanguage);
-            labelDistanceBetweenLabels.Content = Localization.getString("DISTANCE_BOTTOM", App.sLanguage);
+            labelDistanceBetweenLabels.Content = Localization.getString("DISTANCE_BETWEEN", App.sLanguage);
             labelDistanceRight.Content = Localization.getString("RIGHT", App.sLanguage);
             labelDimensionUnit.Content = Localization.getString("DIMENSIONS_UNIT", App.sLanguage);
             labelEdit.Content = Localization.getString("EDIT", App.sLanguage);
