@@ -38,6 +38,7 @@ namespace LabelDesigner
             imageButtonLoadImage.SetImages("insertImage.png", "insertImage_Enter.png", "insertImage_Down.png");
             imageButtonSplitCell.SetImages("split_horizontal.png", "split_horizontal_Enter.png", "split_horizontal_Down.png");
             imageButtonSplitRow.SetImages("split_vertical.png", "split_vertical_Enter.png", "split_vertical_Down.png");
+            imageButtonBarCode.SetImages("insertBarCode.png", "insertBarCode_Enter.png", "insertBarCode_Down.png");
             EnableNumberOfRows(false);
             EnableFinalAdjustment(false);
             Translate();
