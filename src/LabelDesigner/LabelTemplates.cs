@@ -1,7 +1,7 @@
 /*
  * The label templates that LabelSelection_View lists: first the custom label, whose dimensions
- * are kept in the settings (CL_*) and make its name, then one template per .ralleza file in the Templates folder
- * beside the program, shown with the PNG picture of the same name.
+ * are kept in the settings (CL_*) and make its name, then one template per .ralleza file in the
+ * Templates folder beside the program, shown with the PNG picture of the same name.
  */
 using System;
 using System.Collections.Generic;
