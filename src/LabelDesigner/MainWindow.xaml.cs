@@ -104,7 +104,7 @@ namespace LabelDesigner
         private void FileOpen(object sender, RoutedEventArgs e)
         {
             OpenFileDialog openFileDialog = new OpenFileDialog();
-            openFileDialog.Filter = "smartScript RALLEZA (.ralleza)|*.ralleza";
+            openFileDialog.Filter = "RALLEZA (.ralleza)|*.ralleza";
             if (openFileDialog.ShowDialog() == true)
             {
                 labelStripView.LoadLabelStripFromRALLEZA(openFileDialog.FileName);
