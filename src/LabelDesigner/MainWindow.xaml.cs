@@ -62,9 +62,7 @@ namespace LabelDesigner
         private void WindowLabelTemplated(LabelDefinition definition)
         {
             step = 1;
-            labelSelectionView.Visibility = Visibility.Collapsed;
-            labelStripView.Visibility = Visibility.Visible;
-            buttonSave.IsEnabled = true;
+            ShowLabelStripView();
             labelStripView.SetLabelDemensions(definition);
             ShowBestSize();
         }
@@ -73,15 +71,19 @@ namespace LabelDesigner
         {
             step = 2;
             buttonNext.Visibility = Visibility.Hidden;
-            labelSelectionView.Visibility = Visibility.Collapsed;
-            labelStripView.Visibility = Visibility.Visible;
-            buttonSave.IsEnabled = true;
             labelStripView.EnableNumberOfRows(true);
             labelStripView.EnableFinalAdjustment(true);
             labelStripView.ClearUndoRedo();
             labelStripView.UndoManagerLabelStiripSaveState();
             labelStripView.UnselectAllCells();
             ShowBestSize();
+        }
+
+        private void ShowLabelStripView()
+        {
+            labelSelectionView.Visibility = Visibility.Collapsed;
+            labelStripView.Visibility = Visibility.Visible;
+            buttonSave.IsEnabled = true;
         }
 
         private void ShowBestSize()
@@ -107,6 +109,7 @@ namespace LabelDesigner
             openFileDialog.Filter = "RALLEZA (.ralleza)|*.ralleza";
             if (openFileDialog.ShowDialog() == true)
             {
+                ShowLabelStripView();
                 labelStripView.LoadLabelStripFromRALLEZA(openFileDialog.FileName);
                 ShowFinalAdjustment();
             }
