@@ -381,8 +381,8 @@ namespace LabelDesigner
                     Properties.Settings.Default.CL_Width = labelWidth;
                     Properties.Settings.Default.CL_Height = labelHeight;
                     Properties.Settings.Default.CL_Count = labelCount;
-                    Properties.Settings.Default.CL_Top = (float)doubleUpDownDistanceTop.Value;
-                    Properties.Settings.Default.CL_Bottom = (float)doubleUpDownDistanceBottom.Value;
+                    Properties.Settings.Default.CL_Top = distanceTop;
+                    Properties.Settings.Default.CL_Bottom = distanceBottom;
                     Properties.Settings.Default.CL_Left = distanceLeft;
                     Properties.Settings.Default.CL_Between = distanceBetween;
                     Properties.Settings.Default.CL_Right = distanceRight;
@@ -784,7 +784,12 @@ namespace LabelDesigner
 
         private void UserControl_GotFocus(object sender, RoutedEventArgs e)
         {
-            gridDesktop.Focus();
+            // A text box keeps the focus for typing; a picture cell hands it on, so Delete reaches UserControl_KeyDown
+            TextBox textBox = e.OriginalSource as TextBox;
+            if (textBox == null || textBox.Background is System.Windows.Media.ImageBrush)
+            {
+                gridDesktop.Focus();
+            }
             Console.WriteLine("GotFocus");
         }
 
