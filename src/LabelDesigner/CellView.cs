@@ -196,7 +196,7 @@ namespace LabelDesigner
 						stripCell.content.Text_Content.String = textBox.Text;
 					}
 				}
-				else
+				else if (stripCell.content.Text_Content != null)
 				{
 					stripCell.content.Text_Content.String = textBox.Text;
 				}

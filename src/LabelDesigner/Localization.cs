@@ -4,6 +4,7 @@
  * its first space or tab, and its value is the text between the line's first and last double
  * quote. getString tries the requested language, then English, and finally returns the key itself,
  * so a missing entry appears on screen as its key.
+ * A line with neither a space nor a tab has no key and is skipped.
  */
 using System;
 using System.IO;
@@ -45,6 +46,7 @@ namespace LabelDesigner
                 while ((line = sf.ReadLine()) != null)
                 {
                     int index = line.Replace('\t', ' ').IndexOf(' ');
+                    if (index < 0) continue;
                     string works = line.Substring(0, index);
                     if (works.Equals(patter))
                     {
@@ -70,6 +72,7 @@ namespace LabelDesigner
                 while ((line = sf.ReadLine()) != null)
                 {
                     int index = line.Replace('\t', ' ').IndexOf(' ');
+                    if (index < 0) continue;
                     string works = line.Substring(0, index);
                     if (works.Equals(patter))
                     {

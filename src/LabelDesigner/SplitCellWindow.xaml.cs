@@ -176,7 +176,8 @@ namespace LabelDesigner
 
         private void integerUpCellCount_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
-            ShowAllColumns();
+            // An emptied field keeps the preview of the last count
+            if (integerUpCellCount.Value != null) ShowAllColumns();
         }
 
         public void SplitCell()

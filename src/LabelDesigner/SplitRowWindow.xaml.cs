@@ -204,7 +204,8 @@ namespace LabelDesigner
 
         private void integerUpCellCount_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
-            ShowAllRows();
+            // An emptied field keeps the preview of the last count
+            if (integerUpCellCount.Value != null) ShowAllRows();
         }
 
         /// <summary>

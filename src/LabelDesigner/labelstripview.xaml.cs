@@ -482,12 +482,12 @@ namespace LabelDesigner
                             File.Delete(mainWindow.saveFileName);
                         }
                         ralleza.Save(mainWindow.saveFileName);
+                        Application.Current.Shutdown();
                     }
                     catch (Exception ex)
                     {
                         MessageBox.Show(ex.ToString(), "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                     }
-                    Application.Current.Shutdown();
                 }
             }
         }
