@@ -115,6 +115,7 @@ namespace LabelDesigner
 					new ralleza.BitmapContent(
 						new ralleza.Bits(temp)),
 					null);
+				temp.Dispose();
 
 			}
 			catch { }
@@ -313,8 +314,10 @@ namespace LabelDesigner
                 UiServices.SetBusyState();
                 parent_view.RefreshEditButtons();
 
-                System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(openFileDialog.FileName);
-                SetImageFromFile(bmp);
+                using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(openFileDialog.FileName))
+                {
+                    SetImageFromFile(bmp);
+                }
 
                 //Save default path of user
                 LabelDesigner.Properties.Settings.Default.openPath = System.IO.Path.GetDirectoryName(openFileDialog.FileName);
@@ -386,7 +389,10 @@ namespace LabelDesigner
 					}
 				}
 			}
-			catch { }
+			catch (Exception ex)
+			{
+				MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+			}
 			Helpfunctions.DoEvents();
 			parent_view.scrollerView.Focusable = true;
 		}
@@ -434,7 +440,10 @@ namespace LabelDesigner
 					}
 				}
 			}
-			catch { }
+			catch (Exception ex)
+			{
+				MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+			}
 			Helpfunctions.DoEvents();
 			parent_view.scrollerView.Focusable = true;
 		}

@@ -60,7 +60,7 @@ namespace LabelDesigner
             iStartCellHeight = 0;
             int.TryParse(stripRow.Height, out iStartCellHeight);
 
-            labelSize.Content = (iStartCellWidth / 1000) + " mm x " + (iStartCellHeight / 1000) + " mm";
+            labelSize.Content = (iStartCellWidth / 1000.0) + " mm x " + (iStartCellHeight / 1000.0) + " mm";
 
             if (iStartCellWidth > iStartCellHeight)
             {
@@ -211,6 +211,8 @@ namespace LabelDesigner
                         float fHeight = Helpfunctions.SizeValueToPixelValue(i);
                         System.Drawing.Image imgEdit = (System.Drawing.Image)Helpfunctions.FormatImage(img, fWidth, fHeight);
                         newStripCell.content.Bitmap_Content.bits.bitmapByteArray = Helpfunctions.imageToByteArray(imgEdit);                                                    
+                        img.Dispose();
+                        imgEdit.Dispose();
                     }
                 }                
 

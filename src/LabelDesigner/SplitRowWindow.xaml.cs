@@ -87,8 +87,8 @@ namespace LabelDesigner
             iStartCellHeight = 0;
             int.TryParse(stripRow.Height, out iStartCellHeight);
 
-            // Integer division drops the fraction, so a height of 12500 shows as 12 mm.
-            labelSize.Content = (iStartCellWidth1 / 1000).ToString() + " mm x " + (iStartCellHeight / 1000).ToString() + " mm";
+            // A height of 12500 shows as 12.5 mm.
+            labelSize.Content = (iStartCellWidth1 / 1000.0).ToString() + " mm x " + (iStartCellHeight / 1000.0).ToString() + " mm";
 
             // The longer side fills the free area minus 20 px and the other side follows the
             // aspect ratio: a 100000 by 20000 row in a 460 px wide area gets 440 by 88 px.
@@ -264,6 +264,8 @@ namespace LabelDesigner
 
                             System.Drawing.Image newImage = Helpfunctions.FormatImage(original, fWidth, fHeight);
                             cell.content.Bitmap_Content.bits.bitmapByteArray = Helpfunctions.imageToByteArray(newImage);
+                            original.Dispose();
+                            newImage.Dispose();
                         }
 
                     }

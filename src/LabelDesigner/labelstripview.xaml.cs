@@ -122,8 +122,9 @@ namespace LabelDesigner
                     LoadLabelStripFromRALLEZA(ralleza);
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.ToString(), "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
 
         }
@@ -138,8 +139,9 @@ namespace LabelDesigner
                     SetLabelStrip(new LabelStrip(ralleza));
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.ToString(), "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 

@@ -78,8 +78,10 @@ namespace ralleza
 
             if (RootElement.Value != null)
             {
-                System.Drawing.Bitmap TempBitmap = LabelDesigner.Helpfunctions.CreateBitmapFromDib(RootElement.Value);
-                this.bitmapByteArray = LabelDesigner.Helpfunctions.imageToByteArray((System.Drawing.Image)TempBitmap);
+                using (System.Drawing.Bitmap TempBitmap = LabelDesigner.Helpfunctions.CreateBitmapFromDib(RootElement.Value))
+                {
+                    this.bitmapByteArray = LabelDesigner.Helpfunctions.imageToByteArray((System.Drawing.Image)TempBitmap);
+                }
             }
         }
 
@@ -108,7 +110,10 @@ namespace ralleza
 
             if (bitmapByteArray != null)
             {
-                xeBits.Value = LabelDesigner.DIBitmap.ConvertBitmapToDIBString((System.Drawing.Bitmap)LabelDesigner.Helpfunctions.byteArrayToImage(bitmapByteArray));
+                using (System.Drawing.Image image = LabelDesigner.Helpfunctions.byteArrayToImage(bitmapByteArray))
+                {
+                    xeBits.Value = LabelDesigner.DIBitmap.ConvertBitmapToDIBString((System.Drawing.Bitmap)image);
+                }
             }
             return xeBits;
         }

@@ -1154,6 +1154,7 @@ namespace ralleza
             else
             {
                 content = new ralleza.Content("Text", "Middle", "Center", "0", "False", "0", null, new ralleza.TextContent("", new ralleza.TextContent_Font("0"), new ralleza.TextContent_Color("0")));
+                MyElement.Add(content.GetXElement());
             }
 
             return MyElement;
