@@ -380,6 +380,7 @@ namespace LabelDesigner
 						Bitmap imageQRCode = (Bitmap)writer2.Write(result2);
 
 						SetImageFromFile(imageQRCode);
+						imageQRCode.Dispose();
 
 						if (parent_view != null)
 						{
@@ -431,6 +432,7 @@ namespace LabelDesigner
 						Bitmap imageQRCode = (Bitmap)writer2.Write(result2);
 
 						SetImageFromFile(imageQRCode);
+						imageQRCode.Dispose();
 
 						if (parent_view != null)
 						{

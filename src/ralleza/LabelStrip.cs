@@ -761,7 +761,10 @@ namespace ralleza
 
                                 if (stripCell.content.Bitmap_Content != null)
                                 {
-                                    view.SetImageFromDrawingImage((System.Drawing.Bitmap)Helpfunctions.byteArrayToImage(stripCell.content.Bitmap_Content.bits.bitmapByteArray));
+                                    using (System.Drawing.Image image = Helpfunctions.byteArrayToImage(stripCell.content.Bitmap_Content.bits.bitmapByteArray))
+                                    {
+                                        view.SetImageFromDrawingImage((System.Drawing.Bitmap)image);
+                                    }
                                     view.textBox.Text = "";
                                 }
                             }
