@@ -25,7 +25,7 @@ namespace LabelDesigner
             FileList.Add(new LanguageFile("ru", LabelDesigner.Properties.Resources.language_ru));
         }
 
-        public static string getString(string patter, string languageCode)
+        public static string getString(string pattern, string languageCode)
         {
             string line = string.Empty;
             string sDefaultFile = FileList[0].lFile;
@@ -48,7 +48,7 @@ namespace LabelDesigner
                     int index = line.Replace('\t', ' ').IndexOf(' ');
                     if (index < 0) continue;
                     string works = line.Substring(0, index);
-                    if (works.Equals(patter))
+                    if (works.Equals(pattern))
                     {
                         int i = line.IndexOf('"');
                         int j = line.LastIndexOf('"');
@@ -74,7 +74,7 @@ namespace LabelDesigner
                     int index = line.Replace('\t', ' ').IndexOf(' ');
                     if (index < 0) continue;
                     string works = line.Substring(0, index);
-                    if (works.Equals(patter))
+                    if (works.Equals(pattern))
                     {
                         int i = line.IndexOf('"');
                         int j = line.LastIndexOf('"');
@@ -88,7 +88,7 @@ namespace LabelDesigner
             {
                 ;
             }
-            return patter;            
+            return pattern;            
         }
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace LabelDesigner
         /// not just as its key; if no line matches, the loop ends with line null and that is
         /// returned.
         /// </summary>
-        private static string getDefaultString(string patter)
+        private static string getDefaultString(string pattern)
         {
             string line = string.Empty;
             string sFileName = FileList[0].lFile;
@@ -107,7 +107,7 @@ namespace LabelDesigner
                 sf = new StringReader(sFileName);
                 while ((line = sf.ReadLine()) != null)
                 {
-                    if (line.Trim().Contains(patter))
+                    if (line.Trim().Contains(pattern))
                     {
                         int i = line.IndexOf('"');
                         int j = line.LastIndexOf('"');

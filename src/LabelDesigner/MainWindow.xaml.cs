@@ -63,7 +63,7 @@ namespace LabelDesigner
         {
             step = 1;
             ShowLabelStripView();
-            labelStripView.SetLabelDemensions(definition);
+            labelStripView.SetLabelDimensions(definition);
             ShowBestSize();
         }
 
@@ -74,7 +74,7 @@ namespace LabelDesigner
             labelStripView.EnableNumberOfRows(true);
             labelStripView.EnableFinalAdjustment(true);
             labelStripView.ClearUndoRedo();
-            labelStripView.UndoManagerLabelStiripSaveState();
+            labelStripView.UndoManagerLabelStripSaveState();
             labelStripView.UnselectAllCells();
             ShowBestSize();
         }

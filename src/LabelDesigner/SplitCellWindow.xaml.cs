@@ -22,7 +22,7 @@ namespace LabelDesigner
         StripCells stripCells;
         StripCell stripCell;
         StripRow stripRow;
-        int iPossition;
+        int iPosition;
 
         List<Label> labels;
         int selectedLabelIndex;
@@ -49,7 +49,7 @@ namespace LabelDesigner
             stripCells = cells;
             stripCell = cell;
             stripRow = row;
-            iPossition = iPos;
+            iPosition = iPos;
         }
 
         private void ShowStripCell()
@@ -228,7 +228,7 @@ namespace LabelDesigner
                     newStripCell.LeftOffset = sLeftOffset;
                 }
 
-                stripCells.StripCell_List.Insert(iPossition, newStripCell);
+                stripCells.StripCell_List.Insert(iPosition, newStripCell);
             }
 
             stripCell = null;

@@ -25,7 +25,7 @@ namespace LabelDesigner
     {
         private StripRow stripRow;
         public StripRows stripRows;
-        private int iPossition;
+        private int iPosition;
         private List<Label> labels;
         /// <summary>
         /// Index into labels and rows of the row being edited, or -1 when no row is selected.
@@ -78,7 +78,7 @@ namespace LabelDesigner
         {
             stripRow = row;
             stripRows = rows;
-            iPossition = iPos;
+            iPosition = iPos;
         }
 
         private void ShowStripRow()
@@ -270,7 +270,7 @@ namespace LabelDesigner
 
                     }
                 }
-                stripRows.StripRow_List.Insert(iPossition, newStripRow);
+                stripRows.StripRow_List.Insert(iPosition, newStripRow);
             }
             stripRow = null;
         }

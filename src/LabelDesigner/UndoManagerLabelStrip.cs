@@ -20,7 +20,7 @@ namespace LabelDesigner
     internal class UndoManagerLabelStrip
     {
         public List<XElement> list;    // list of label strip snapshots
-        public int index;              // Current undo-possition
+        public int index;              // Current undo-position
 
         public UndoManagerLabelStrip()
         {
@@ -29,7 +29,7 @@ namespace LabelDesigner
         }
 
         /// <summary>
-        /// Clear list, set current undo-possition to 0
+        /// Clear list, set current undo-position to 0
         /// </summary>
         public void Clear()
         {

@@ -207,7 +207,7 @@ namespace LabelDesigner
             {
                 labelStrip.ShowLabelStrip(gridDesktop);
                 labelStrip.Update();
-                UndoManagerLabelStiripSaveState();
+                UndoManagerLabelStripSaveState();
             }
         }
 
@@ -236,7 +236,7 @@ namespace LabelDesigner
         }
 
         // Called from MainWindow.WindowLabelTemplated
-        public void SetLabelDemensions(LabelDefinition labelDefinition)
+        public void SetLabelDimensions(LabelDefinition labelDefinition)
         {
             currentLabelDefinition = labelDefinition;
 
@@ -287,7 +287,7 @@ namespace LabelDesigner
 
         }
 
-        // Called from "SetLabelDemensions"
+        // Called from "SetLabelDimensions"
         private void LabelDefinitionToLabelStrip()
         {
             if (currentLabelDefinition.FilePath == "" || currentLabelDefinition.FilePath == null)
@@ -494,7 +494,7 @@ namespace LabelDesigner
             }
         }
 
-        // Label Demensions above
+        // Label Dimensions above
         //=======================
 
         // Called from  XAML event
@@ -661,7 +661,7 @@ namespace LabelDesigner
         }
 
         // Called from LabelStrip after every change
-        public void UndoManagerLabelStiripSaveState()
+        public void UndoManagerLabelStripSaveState()
         {
             try
             {

@@ -410,11 +410,11 @@ namespace ralleza
         public List<CellView> views = new List<CellView>();
 
 
-        public LabelStrip(MetaInfo meta_Info, StripBlocks strip_Blocks, TextAttributes text_Atributes, Device device_Info)
+        public LabelStrip(MetaInfo meta_Info, StripBlocks strip_Blocks, TextAttributes text_Attributes, Device device_Info)
         {
             Meta_Info = meta_Info;
             Strip_Blocks = strip_Blocks;
-            Text_Attributes = text_Atributes;
+            Text_Attributes = text_Attributes;
             Device_Info = device_Info;
 
         }

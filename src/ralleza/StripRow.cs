@@ -21,9 +21,9 @@ namespace ralleza
         {
         }
 
-        public StripRow(string height, string topOffset, string bottomOffset, List<StripCells> stripCells_List, StripRows parant)
+        public StripRow(string height, string topOffset, string bottomOffset, List<StripCells> stripCells_List, StripRows parent)
         {
-            parent_object = parant;
+            parent_object = parent;
             Height = height;
             TopOffset = topOffset;
             BottomOffset = bottomOffset;
