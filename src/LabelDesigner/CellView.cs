@@ -370,14 +370,14 @@ namespace LabelDesigner
 						UiServices.SetBusyState();
 						var writer = new MultiFormatWriter();
 
-						int intMargin = Math.Min(
+						int intSize = Math.Min(
 							(int)Math.Round(Helpfunctions.PixelValueToSizeValue((float)Width) / 100) / 2,
 							(int)Math.Round(Helpfunctions.PixelValueToSizeValue((float)Height) / 100) / 2);
 
 						Dictionary<EncodeHintType, object> hints = new Dictionary<EncodeHintType, object> {{EncodeHintType.MARGIN, 1}};
-						BitMatrix result2 = (BitMatrix)writer.encode(strInput, BarcodeFormat.QR_CODE, intMargin, intMargin, hints);
-						BarcodeWriter writer2 = new BarcodeWriter();
-						Bitmap imageQRCode = (Bitmap)writer2.Write(result2);
+						BitMatrix matrix = (BitMatrix)writer.encode(strInput, BarcodeFormat.QR_CODE, intSize, intSize, hints);
+						BarcodeWriter barcodeWriter = new BarcodeWriter();
+						Bitmap imageQRCode = (Bitmap)barcodeWriter.Write(matrix);
 
 						SetImageFromFile(imageQRCode);
 						imageQRCode.Dispose();
@@ -422,17 +422,17 @@ namespace LabelDesigner
 						UiServices.SetBusyState();
 						var writer = new MultiFormatWriter();
 
-						int intMargin = Math.Min(
+						int intSize = Math.Min(
 							(int)Math.Round(Helpfunctions.PixelValueToSizeValue((float)Width) / 100) / 2,
 							(int)Math.Round(Helpfunctions.PixelValueToSizeValue((float)Height) / 100) / 2);
 
 						Dictionary<EncodeHintType, object> hints = new Dictionary<EncodeHintType, object> {{EncodeHintType.MARGIN, 1}};
-						BitMatrix result2 = (BitMatrix)writer.encode(strInput, BarcodeFormat.CODE_128, intMargin, intMargin, hints);
-						BarcodeWriter writer2 = new BarcodeWriter();
-						Bitmap imageQRCode = (Bitmap)writer2.Write(result2);
+						BitMatrix matrix = (BitMatrix)writer.encode(strInput, BarcodeFormat.CODE_128, intSize, intSize, hints);
+						BarcodeWriter barcodeWriter = new BarcodeWriter();
+						Bitmap imageBarCode = (Bitmap)barcodeWriter.Write(matrix);
 
-						SetImageFromFile(imageQRCode);
-						imageQRCode.Dispose();
+						SetImageFromFile(imageBarCode);
+						imageBarCode.Dispose();
 
 						if (parent_view != null)
 						{

@@ -29,26 +29,26 @@ namespace LabelDesigner
         {
             string line = string.Empty;
             string sDefaultFile = FileList[0].lFile;
-            string sFileName = FileList[0].lFile;
-            // An unknown or null language code leaves sFileName on the English table, so the first
+            string sFile = FileList[0].lFile;
+            // An unknown or null language code leaves sFile on the English table, so the first
             // pass and the fallback then read the same text.
             List<LanguageFile> list = FileList.Where(file => file.lCode == languageCode).ToList();
             if (list.Count > 0)
             {
-                sFileName = list[0].lFile;
+                sFile = list[0].lFile;
             }
 
             // Any exception while scanning ends this pass and moves on to the English fallback.
             try
             {
                 StringReader sf;
-                sf = new StringReader(sFileName);
+                sf = new StringReader(sFile);
                 while ((line = sf.ReadLine()) != null)
                 {
                     int index = line.Replace('\t', ' ').IndexOf(' ');
                     if (index < 0) continue;
-                    string works = line.Substring(0, index);
-                    if (works.Equals(pattern))
+                    string key = line.Substring(0, index);
+                    if (key.Equals(pattern))
                     {
                         int i = line.IndexOf('"');
                         int j = line.LastIndexOf('"');
@@ -73,8 +73,8 @@ namespace LabelDesigner
                 {
                     int index = line.Replace('\t', ' ').IndexOf(' ');
                     if (index < 0) continue;
-                    string works = line.Substring(0, index);
-                    if (works.Equals(pattern))
+                    string key = line.Substring(0, index);
+                    if (key.Equals(pattern))
                     {
                         int i = line.IndexOf('"');
                         int j = line.LastIndexOf('"');
@@ -99,12 +99,12 @@ namespace LabelDesigner
         private static string getDefaultString(string pattern)
         {
             string line = string.Empty;
-            string sFileName = FileList[0].lFile;
+            string sFile = FileList[0].lFile;
 
             try
             {
                 StringReader sf;
-                sf = new StringReader(sFileName);
+                sf = new StringReader(sFile);
                 while ((line = sf.ReadLine()) != null)
                 {
                     if (line.Trim().Contains(pattern))

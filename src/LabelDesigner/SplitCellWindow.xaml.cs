@@ -206,9 +206,9 @@ namespace LabelDesigner
                     {
                         System.Drawing.Image img = Helpfunctions.byteArrayToImage(newStripCell.content.Bitmap_Content.bits.bitmapByteArray);
                         float fWidth = Helpfunctions.SizeValueToPixelValue(iCellWidth);
-                        int i;
-                        int.TryParse(stripRow.Height, out i);
-                        float fHeight = Helpfunctions.SizeValueToPixelValue(i);
+                        int iRowHeight;
+                        int.TryParse(stripRow.Height, out iRowHeight);
+                        float fHeight = Helpfunctions.SizeValueToPixelValue(iRowHeight);
                         System.Drawing.Image imgEdit = (System.Drawing.Image)Helpfunctions.FormatImage(img, fWidth, fHeight);
                         newStripCell.content.Bitmap_Content.bits.bitmapByteArray = Helpfunctions.imageToByteArray(imgEdit);                                                    
                         img.Dispose();

@@ -42,7 +42,7 @@ namespace LabelDesigner
         /// Full width and height of the strip row in thousandths of a millimetre, since the size
         /// label divides them by 1000 before adding mm.
         /// </summary>
-        private int iStartCellWidth1;
+        private int iStartCellWidth;
         private int iStartCellHeight;
         private double dStartCellHeightMM;
         private float pixelProMM;
@@ -83,24 +83,24 @@ namespace LabelDesigner
 
         private void ShowStripRow()
         {
-            iStartCellWidth1 = stripRow.GetFullWidth();
+            iStartCellWidth = stripRow.GetFullWidth();
             iStartCellHeight = 0;
             int.TryParse(stripRow.Height, out iStartCellHeight);
 
             // A height of 12500 shows as 12.5 mm.
-            labelSize.Content = (iStartCellWidth1 / 1000.0).ToString() + " mm x " + (iStartCellHeight / 1000.0).ToString() + " mm";
+            labelSize.Content = (iStartCellWidth / 1000.0).ToString() + " mm x " + (iStartCellHeight / 1000.0).ToString() + " mm";
 
             // The longer side fills the free area minus 20 px and the other side follows the
             // aspect ratio: a 100000 by 20000 row in a 460 px wide area gets 440 by 88 px.
-            if (iStartCellWidth1 > iStartCellHeight)
+            if (iStartCellWidth > iStartCellHeight)
             {
                 gridCellCountPreview.Width = gridDesktop.ActualWidth - 20;
-                gridCellCountPreview.Height = (float)iStartCellHeight / (float)iStartCellWidth1 * (float)gridCellCountPreview.Width;
+                gridCellCountPreview.Height = (float)iStartCellHeight / (float)iStartCellWidth * (float)gridCellCountPreview.Width;
             }
             else
             {
                 gridCellCountPreview.Height = gridDesktop.ActualHeight - 20;
-                gridCellCountPreview.Width = (float)iStartCellWidth1 / (float)iStartCellHeight * (float)gridCellCountPreview.Height;
+                gridCellCountPreview.Width = (float)iStartCellWidth / (float)iStartCellHeight * (float)gridCellCountPreview.Height;
             }
 
             dStartCellHeightMM = iStartCellHeight / 1000.0;
@@ -168,11 +168,11 @@ namespace LabelDesigner
                     gridCellCountPreview.Children.Add(gridSplitter);
                 }
 
-                RowDefinition rowDefinitionUp = new RowDefinition();
-                rowDefinitionUp.Height = new GridLength(dCellHeight, GridUnitType.Star);
-                rowDefinitionUp.MinHeight = 3;
-                gridCellCountPreview.RowDefinitions.Add(rowDefinitionUp);
-                rows.Add(rowDefinitionUp);
+                RowDefinition rowDefinition = new RowDefinition();
+                rowDefinition.Height = new GridLength(dCellHeight, GridUnitType.Star);
+                rowDefinition.MinHeight = 3;
+                gridCellCountPreview.RowDefinitions.Add(rowDefinition);
+                rows.Add(rowDefinition);
             }
             gridCellCountPreviewUpdated();
         }
@@ -243,9 +243,9 @@ namespace LabelDesigner
                     newStripRow.BottomOffset = strBottomOffset;
                 if (i == 0)
                     newStripRow.TopOffset = strTopOffset;
-                foreach (StripCells strCells in newStripRow.StripCells_List)
+                foreach (StripCells cells in newStripRow.StripCells_List)
                 {
-                    foreach (StripCell cell in strCells.StripCell_List)
+                    foreach (StripCell cell in cells.StripCell_List)
                     {
                         // For bitmap contents, the cell width and the new row height are converted
                         // with Helpfunctions.SizeValueToPixelValue and passed with the decoded
@@ -459,7 +459,7 @@ namespace LabelDesigner
             ApplyHeightValue();
         }
 
-        private void doubleUpDownCellWidth_KeyUp(object sender, System.Windows.Input.KeyEventArgs e)
+        private void doubleUpDownCellHeight_KeyUp(object sender, System.Windows.Input.KeyEventArgs e)
         {
             // Tab applies the value and moves the selection to the next row, wrapping from the
             // last row to the first.

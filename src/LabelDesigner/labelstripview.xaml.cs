@@ -498,7 +498,7 @@ namespace LabelDesigner
         //=======================
 
         // Called from  XAML event
-        private void doubleUpDownDistanceRight_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        private void labelDimension_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
             if (labelStrip != null)
             {

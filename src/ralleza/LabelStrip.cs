@@ -449,20 +449,20 @@ namespace ralleza
         public int GetFontSize(string RefersToID)
         {
             int iReturn;
-            int iSmart_ID;
+            int iCodedFontSize;
             if (Text_Attributes != null)
             {
                 foreach (RALLEZA_Font font in Text_Attributes.fonts.Font_List)
                 {
                     if (font.ID == RefersToID)
                     {
-                        iSmart_ID = 3440;
-                        int.TryParse(font.Height, out iSmart_ID);
-                        if (iSmart_ID == 0)
+                        iCodedFontSize = 3440;
+                        int.TryParse(font.Height, out iCodedFontSize);
+                        if (iCodedFontSize == 0)
                         {
-                            iSmart_ID = 3440;
+                            iCodedFontSize = 3440;
                         }
-                        iReturn = RALLEZA_Font_Size_List.GetRealFontSize(iSmart_ID);
+                        iReturn = RALLEZA_Font_Size_List.GetRealFontSize(iCodedFontSize);
                         return iReturn;
                     }
 

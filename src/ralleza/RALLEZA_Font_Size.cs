@@ -29,27 +29,27 @@ namespace ralleza
         private static void Create_RALLEZA_Font_Size_List()
         {
             list = new List<RALLEZA_Font_Size>();
-            int iac = 1;
-            int iw = 0;
+            int iStep = 1;
+            int iCodedSize = 0;
             for (int i = 1; i < 1000; i++)
             {
-                switch (iac)
+                switch (iStep)
                 {
-                    case 1: iw = iw + 265; break;
-                    case 2: iw = iw + 529; break;
-                    case 3: iw = iw + 264; break;
-                    case 4: iw = iw + 265; break;
-                    case 5: iw = iw + 529; break;
-                    case 6: iw = iw + 265; break;
-                    case 7: iw = iw + 264; break;
-                    case 8: iw = iw + 529; break;
-                    case 9: iw = iw + 265; break;
-                    default: iw = iw + 529; break;
+                    case 1: iCodedSize = iCodedSize + 265; break;
+                    case 2: iCodedSize = iCodedSize + 529; break;
+                    case 3: iCodedSize = iCodedSize + 264; break;
+                    case 4: iCodedSize = iCodedSize + 265; break;
+                    case 5: iCodedSize = iCodedSize + 529; break;
+                    case 6: iCodedSize = iCodedSize + 265; break;
+                    case 7: iCodedSize = iCodedSize + 264; break;
+                    case 8: iCodedSize = iCodedSize + 529; break;
+                    case 9: iCodedSize = iCodedSize + 265; break;
+                    default: iCodedSize = iCodedSize + 529; break;
                 }
-                list.Add(new RALLEZA_Font_Size(i, iw));
-                iac++;
-                if (iac > 9)
-                    iac = 1;
+                list.Add(new RALLEZA_Font_Size(i, iCodedSize));
+                iStep++;
+                if (iStep > 9)
+                    iStep = 1;
             }
         }
 
@@ -58,11 +58,11 @@ namespace ralleza
             if (list == null)
                 Create_RALLEZA_Font_Size_List();
             {
-                foreach (RALLEZA_Font_Size ws in list)
+                foreach (RALLEZA_Font_Size fontSize in list)
                 {
-                    if (ws.Coded_font_size == coded_font_size)
+                    if (fontSize.Coded_font_size == coded_font_size)
                     {
-                        return ws.Real_font_size;
+                        return fontSize.Real_font_size;
                     }
                 }
                 return 12;
