@@ -43,7 +43,7 @@ namespace LabelDesigner
                     case 16000: sLanguage = "no"; break;
                     case 17000: sLanguage = "tr"; break;
                     default: sLanguage = "en"; break;
-                };
+                }
             }
             catch
             {

@@ -375,9 +375,9 @@ namespace LabelDesigner
 							(int)Math.Round(Helpfunctions.PixelValueToSizeValue((float)Height) / 100) / 2);
 
 						Dictionary<EncodeHintType, object> hints = new Dictionary<EncodeHintType, object> {{EncodeHintType.MARGIN, 1}};
-						BitMatrix matrix = (BitMatrix)writer.encode(strInput, BarcodeFormat.QR_CODE, intSize, intSize, hints);
+						BitMatrix matrix = writer.encode(strInput, BarcodeFormat.QR_CODE, intSize, intSize, hints);
 						BarcodeWriter barcodeWriter = new BarcodeWriter();
-						Bitmap imageQRCode = (Bitmap)barcodeWriter.Write(matrix);
+						Bitmap imageQRCode = barcodeWriter.Write(matrix);
 
 						SetImageFromFile(imageQRCode);
 						imageQRCode.Dispose();
@@ -427,9 +427,9 @@ namespace LabelDesigner
 							(int)Math.Round(Helpfunctions.PixelValueToSizeValue((float)Height) / 100) / 2);
 
 						Dictionary<EncodeHintType, object> hints = new Dictionary<EncodeHintType, object> {{EncodeHintType.MARGIN, 1}};
-						BitMatrix matrix = (BitMatrix)writer.encode(strInput, BarcodeFormat.CODE_128, intSize, intSize, hints);
+						BitMatrix matrix = writer.encode(strInput, BarcodeFormat.CODE_128, intSize, intSize, hints);
 						BarcodeWriter barcodeWriter = new BarcodeWriter();
-						Bitmap imageBarCode = (Bitmap)barcodeWriter.Write(matrix);
+						Bitmap imageBarCode = barcodeWriter.Write(matrix);
 
 						SetImageFromFile(imageBarCode);
 						imageBarCode.Dispose();

@@ -111,7 +111,7 @@ namespace LabelDesigner
 				bitmap.UnlockBits(rawImage);
 
 				#endregion
-				iTotal = (int)(BitmapHeader.Length + imageBuffer.Length);
+				iTotal = BitmapHeader.Length + imageBuffer.Length;
 				targetStream = new MemoryStream(new byte[iTotal], 0, iTotal, true, true);
 				targetStream.Write(BitmapHeader, 0, BitmapHeader.Length);
 				targetStream.Write(imageBuffer, 0, imageBuffer.Length);

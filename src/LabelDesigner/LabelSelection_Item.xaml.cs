@@ -67,7 +67,7 @@ namespace LabelDesigner
                 catch
                 {
                 }
-            };
+            }
         }
         public void SetLabel(string labelContent)
         {

@@ -41,8 +41,7 @@ namespace LabelDesigner
             // Any exception while scanning ends this pass and moves on to the English fallback.
             try
             {
-                StringReader sf;
-                sf = new StringReader(sFile);
+                StringReader sf = new StringReader(sFile);
                 while ((line = sf.ReadLine()) != null)
                 {
                     int index = line.Replace('\t', ' ').IndexOf(' ');
@@ -55,20 +54,17 @@ namespace LabelDesigner
                         // i is incremented before j - i is evaluated, so both quotes are dropped:
                         // for the line OK "Yes" the quotes sit at 3 and 7, giving Substring(4, 3),
                         // which is Yes.
-                        string DynamischeText = line.Substring(++i, j - i);
-                        return DynamischeText;
+                        return line.Substring(++i, j - i);
                     }
                 }
             }
             catch
             {
-                ;
             }
 
             try
             {
-                StringReader sf;
-                sf = new StringReader(sDefaultFile);
+                StringReader sf = new StringReader(sDefaultFile);
                 while ((line = sf.ReadLine()) != null)
                 {
                     int index = line.Replace('\t', ' ').IndexOf(' ');
@@ -78,15 +74,13 @@ namespace LabelDesigner
                     {
                         int i = line.IndexOf('"');
                         int j = line.LastIndexOf('"');
-                        string DynamischeText = line.Substring(++i, j - i);
-                        return DynamischeText;
+                        return line.Substring(++i, j - i);
                     }
                 }
 
             }
             catch
             {
-                ;
             }
             return pattern;            
         }
@@ -103,16 +97,14 @@ namespace LabelDesigner
 
             try
             {
-                StringReader sf;
-                sf = new StringReader(sFile);
+                StringReader sf = new StringReader(sFile);
                 while ((line = sf.ReadLine()) != null)
                 {
                     if (line.Trim().Contains(pattern))
                     {
                         int i = line.IndexOf('"');
                         int j = line.LastIndexOf('"');
-                        string DynamischeText = line.Substring(++i, j - i);
-                        return DynamischeText;
+                        return line.Substring(++i, j - i);
                     }
                 }
 

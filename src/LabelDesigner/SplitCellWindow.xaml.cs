@@ -164,14 +164,14 @@ namespace LabelDesigner
                 ColumnDefinition def = gridCellCountPreview.ColumnDefinitions[selectedLabelIndex];
 
                 
-                double dWidthMM = System.Math.Round(((double)def.Width.Value) * GetProportionGridPixelMM(), 1);
+                double dWidthMM = System.Math.Round(def.Width.Value * GetProportionGridPixelMM(), 1);
                 doubleUpDownCellWidth.Value = dWidthMM;                            
             }            
         }
 
         private double GetProportionGridPixelMM()
         {
-            return (dStartCellWidthMM)/((double)gridCellCountPreview.ActualWidth);
+            return dStartCellWidthMM / gridCellCountPreview.ActualWidth;
         }
 
         private void integerUpCellCount_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
@@ -195,10 +195,9 @@ namespace LabelDesigner
 
             for (int iColumn = gridCellCountPreview.ColumnDefinitions.Count - 1; iColumn >= 0; iColumn--)
             {
-                int iCellWidth = (int)System.Math.Round((((double)gridCellCountPreview.ColumnDefinitions[iColumn].Width.Value) * (double)GetProportionGridPixelMM())*1000.0);
+                int iCellWidth = (int)System.Math.Round((gridCellCountPreview.ColumnDefinitions[iColumn].Width.Value * GetProportionGridPixelMM())*1000.0);
                 
-                StripCell newStripCell = new StripCell();
-                newStripCell = stripCell.Clone();
+                StripCell newStripCell = stripCell.Clone();
 
                 if (newStripCell.content != null)
                 {
@@ -209,7 +208,7 @@ namespace LabelDesigner
                         int iRowHeight;
                         int.TryParse(stripRow.Height, out iRowHeight);
                         float fHeight = Helpfunctions.SizeValueToPixelValue(iRowHeight);
-                        System.Drawing.Image imgEdit = (System.Drawing.Image)Helpfunctions.FormatImage(img, fWidth, fHeight);
+                        System.Drawing.Image imgEdit = Helpfunctions.FormatImage(img, fWidth, fHeight);
                         newStripCell.content.Bitmap_Content.bits.bitmapByteArray = Helpfunctions.imageToByteArray(imgEdit);                                                    
                         img.Dispose();
                         imgEdit.Dispose();
@@ -278,7 +277,7 @@ namespace LabelDesigner
                         label.FontSize = 11;
                     }
 
-                    double dWidthMM = System.Math.Round(((double)col.Width.Value) * GetProportionGridPixelMM(), 1);
+                    double dWidthMM = System.Math.Round(col.Width.Value * GetProportionGridPixelMM(), 1);
                     if (!(double.IsNaN(dWidthMM) || dWidthMM == 0.0))
                     {
                         label.Content = dWidthMM.ToString("0.0")+" mm";
@@ -305,7 +304,7 @@ namespace LabelDesigner
                     selectedLabelIndex = iIndex;
                     ColumnDefinition def = gridCellCountPreview.ColumnDefinitions[iIndex];
                     
-                    double dWidthMM = System.Math.Round(((double)def.Width.Value) * GetProportionGridPixelMM(), 1);
+                    double dWidthMM = System.Math.Round(def.Width.Value * GetProportionGridPixelMM(), 1);
                     doubleUpDownCellWidth.Value = dWidthMM;
 
                     doubleUpDownCellWidth.Focus();
@@ -362,7 +361,7 @@ namespace LabelDesigner
             {
                 if (doubleUpDownCellWidth.Value != null && selectedLabelIndex >= 0)
                 {
-                    doubleUpDownCellWidth.Value = System.Math.Round((double)doubleUpDownCellWidth.Value, 1);
+                    doubleUpDownCellWidth.Value = System.Math.Round(doubleUpDownCellWidth.Value.Value, 1);
 
                     gridCellCountPreview.ColumnDefinitions.Clear();
 
@@ -379,10 +378,10 @@ namespace LabelDesigner
                         NextColumn = columns[selectedLabelIndex - 1];
                     }
 
-                    double dOld1 = (double)FocusedColumn.Width.Value;
-                    double dOld2 = (double)NextColumn.Width.Value;
+                    double dOld1 = FocusedColumn.Width.Value;
+                    double dOld2 = NextColumn.Width.Value;
 
-                    double dNew1 = ((double)doubleUpDownCellWidth.Value) / GetProportionGridPixelMM();
+                    double dNew1 = doubleUpDownCellWidth.Value.Value / GetProportionGridPixelMM();
                     double dNew2 = dOld2 + (dOld1 - dNew1);
 
                     if (dNew1 > 0 && dNew2 > 0)

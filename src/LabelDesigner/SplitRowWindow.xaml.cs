@@ -236,8 +236,7 @@ namespace LabelDesigner
                 // slightly from the original height.
                 int iNewHeight = (int)System.Math.Round(gridCellCountPreview.RowDefinitions[i].ActualHeight * originalHeight / actualHeight);
 
-                StripRow newStripRow = new StripRow();
-                newStripRow = stripRow.Clone();
+                StripRow newStripRow = stripRow.Clone();
                 newStripRow.Height = iNewHeight.ToString();
                 if (i == gridCellCountPreview.RowDefinitions.Count - 1)
                     newStripRow.BottomOffset = strBottomOffset;
@@ -411,7 +410,7 @@ namespace LabelDesigner
                 {
                     // Typed values are rounded to 0.1 mm; writing the rounded value back re-enters
                     // this method through ValueChanged when it differs.
-                    doubleUpDownCellHeight.Value = System.Math.Round((double)doubleUpDownCellHeight.Value.Value, 1);
+                    doubleUpDownCellHeight.Value = System.Math.Round(doubleUpDownCellHeight.Value.Value, 1);
 
                     gridCellCountPreview.ColumnDefinitions.Clear();
                     gridCellCountPreview.RowDefinitions.Clear();
@@ -437,7 +436,7 @@ namespace LabelDesigner
                     // For example, at 0.25 mm per pixel with rows of 44 and 44, typing 8 mm gives
                     // 32 and the neighbour 56. A change that would leave either row at zero or
                     // less is ignored.
-                    double dNewHeight = (double)doubleUpDownCellHeight.Value.Value / GetProportionGridPixelMM();
+                    double dNewHeight = doubleUpDownCellHeight.Value.Value / GetProportionGridPixelMM();
                     double dNewHeight2 = dOldHeight2 + (dOldHeight - dNewHeight);
 
                     if (dNewHeight > 0 && dNewHeight2 > 0)

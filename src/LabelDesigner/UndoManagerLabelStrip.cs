@@ -75,7 +75,7 @@ namespace LabelDesigner
                     return list[index - 1];
                 }
             }
-            catch { };
+            catch { }
             return null;
         }
 
@@ -93,7 +93,7 @@ namespace LabelDesigner
                     return list[index - 1];
                 }
             }
-            catch { };
+            catch { }
             return null;
         }
     }

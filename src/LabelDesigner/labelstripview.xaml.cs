@@ -532,7 +532,7 @@ namespace LabelDesigner
             else
             {
                 Helpfunctions.Refresh(scrollerView);
-                double xratio2 = (labelStrip.gridDesktopOriginalWidth) / ((double)(this.row3.ActualHeight));
+                double xratio2 = labelStrip.gridDesktopOriginalWidth / this.row3.ActualHeight;
                 double xratio = (scrollerView.ViewportWidth - 2.0d * 26.0d) / labelStrip.gridDesktopOriginalWidth;
                 double yratio = (scrollerView.ViewportHeight - 2.0d * 26.0d) / row3.ActualHeight;
                 if (labelStrip != null)

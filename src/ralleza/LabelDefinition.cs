@@ -67,20 +67,20 @@ namespace ralleza
             XAttribute F_FormatXAttribute = RootElement.Attribute("Format");
             if (F_FormatXAttribute != null)
             {
-                this.Format = F_FormatXAttribute.Value.ToString();
+                this.Format = F_FormatXAttribute.Value;
             }
 
             XAttribute F_EncodingXAttribute = RootElement.Attribute("Encoding");
             if (F_EncodingXAttribute != null)
             {
-                this.Encoding = F_EncodingXAttribute.Value.ToString();
+                this.Encoding = F_EncodingXAttribute.Value;
             }
 
             if (RootElement.Value != null)
             {
                 using (System.Drawing.Bitmap TempBitmap = LabelDesigner.Helpfunctions.CreateBitmapFromDib(RootElement.Value))
                 {
-                    this.bitmapByteArray = LabelDesigner.Helpfunctions.imageToByteArray((System.Drawing.Image)TempBitmap);
+                    this.bitmapByteArray = LabelDesigner.Helpfunctions.imageToByteArray(TempBitmap);
                 }
             }
         }

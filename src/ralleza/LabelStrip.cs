@@ -272,13 +272,11 @@ namespace ralleza
         
         public DevMode(XElement RootElement)
         {
-            System.Collections.Generic.IEnumerable<System.Xml.Linq.XElement> Elements = RootElement.Elements();
-
             XAttribute att = RootElement.Attribute("Encoding");
 
             if (att != null)
             {
-                Encoding = att.Value.ToString();
+                Encoding = att.Value;
             }
             Value = RootElement.Value;
         }
@@ -318,13 +316,11 @@ namespace ralleza
         }
         public DevNames(XElement RootElement)
         {
-            System.Collections.Generic.IEnumerable<System.Xml.Linq.XElement> Elements = RootElement.Elements();
-
             XAttribute att = RootElement.Attribute("Encoding");
 
             if (att != null)
             {
-                Encoding = att.Value.ToString();
+                Encoding = att.Value;
             }
             Value = RootElement.Value;
         }
@@ -448,7 +444,6 @@ namespace ralleza
 
         public int GetFontSize(string RefersToID)
         {
-            int iReturn;
             int iCodedFontSize;
             if (Text_Attributes != null)
             {
@@ -462,8 +457,7 @@ namespace ralleza
                         {
                             iCodedFontSize = 3440;
                         }
-                        iReturn = RALLEZA_Font_Size_List.GetRealFontSize(iCodedFontSize);
-                        return iReturn;
+                        return RALLEZA_Font_Size_List.GetRealFontSize(iCodedFontSize);
                     }
 
                 }
@@ -711,7 +705,7 @@ namespace ralleza
                             view.SetRowsElement(stripBlock.StripRows);
                             view.Width = cellWidthPixels;
                             view.Height = cellHeightPixels;
-                            view.Margin = new Thickness((double)leftOffsetPixels, (double)topOffsetPixels, (double)rightOffsetPixels, (double)bottomOffsetPixels);
+                            view.Margin = new Thickness(leftOffsetPixels, topOffsetPixels, rightOffsetPixels, bottomOffsetPixels);
                             view.OriginalLeftOffsetPixel = leftOffsetPixels;
                             view.OriginalTopOffsetPixel = topOffsetPixels;
                             view.OriginalRightOffsetPixel = rightOffsetPixels;

@@ -24,13 +24,13 @@ namespace ralleza
             XA = RootElement.Attribute("Format");
             if (XA != null)
             {
-                Format = XA.Value.ToString();
+                Format = XA.Value;
             }
 
             XA = RootElement.Attribute("ID");
             if (XA != null)
             {
-                ID = XA.Value.ToString();
+                ID = XA.Value;
             }
 
             Value = RootElement.Value;

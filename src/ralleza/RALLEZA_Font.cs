@@ -44,7 +44,7 @@ namespace ralleza
             XA = RootElement.Attribute("ID");
             if (XA != null)
             {
-                ID = XA.Value.ToString();
+                ID = XA.Value;
             }
 
             foreach (XElement XEl in Elements)

@@ -57,16 +57,14 @@ namespace ralleza
         {
             if (list == null)
                 Create_RALLEZA_Font_Size_List();
+            foreach (RALLEZA_Font_Size fontSize in list)
             {
-                foreach (RALLEZA_Font_Size fontSize in list)
+                if (fontSize.Coded_font_size == coded_font_size)
                 {
-                    if (fontSize.Coded_font_size == coded_font_size)
-                    {
-                        return fontSize.Real_font_size;
-                    }
+                    return fontSize.Real_font_size;
                 }
-                return 12;
             }
+            return 12;
         }
     }
 }

@@ -18,11 +18,8 @@ namespace ralleza
 
         public TextAttributes(XElement RootElement)
         {
-            List<RALLEZA_Font> List = new List<RALLEZA_Font>();
-            fonts = new Fonts(List);
-
-            List<RALLEZA_Color> List1 = new List<RALLEZA_Color>();
-            colors = new Colors(List1);
+            fonts = new Fonts(new List<RALLEZA_Font>());
+            colors = new Colors(new List<RALLEZA_Color>());
 
             IEnumerable<XElement> Elements = RootElement.Elements();
 

@@ -14,7 +14,7 @@ namespace ralleza{
             XAttribute XA = RootElement.Attribute("RefersToID");
             if (XA != null)
             {
-                RefersToID = XA.Value.ToString();
+                RefersToID = XA.Value;
             }
         }
         public XElement GetXElement()
