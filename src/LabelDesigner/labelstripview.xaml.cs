@@ -25,7 +25,7 @@ namespace LabelDesigner
         private CellView selectedCellView;
 
         // For Storing the file name for label selected in label template dialog
-        public string LabelName = ""; // Used in ralleza.cs
+        public string LabelName = ""; // Used in SaveRALLEZA
 
         private System.Windows.Forms.SaveFileDialog savefile = new System.Windows.Forms.SaveFileDialog();
         private UndoManagerLabelStrip undoManagerLabelStrip = new UndoManagerLabelStrip();
@@ -183,7 +183,7 @@ namespace LabelDesigner
             return new XElement("LabelStrip");
         }
 
-        // Called from MainWindow.AddLabelSPModel and from LabelStipView.LoadLabelStripFromRALLEZA
+        // Called from MainWindow.LoadRALLEZA, LoadLabelStripFromRALLEZA and LabelDefinitionToLabelStrip
         public void SetLabelStrip(LabelStrip strip)
         {
             // Sets Zoom factor to same value as for old label strip
@@ -508,7 +508,7 @@ namespace LabelDesigner
             }
         }
 
-        // Called from Actions above, from "ralleza.LabelStrip", from MainWindow.SetLabelSPModel
+        // Called from the value changes above and below, and from MainWindow.ShowBestSize
         public void SetBestSize(bool bShowFullSize)
         {
             if (labelStrip == null)
@@ -609,7 +609,7 @@ namespace LabelDesigner
             labelHintText.Visibility = Visibility.Hidden;
         }
 
-        // Called from LabelStrip
+        // Called from CellView
         public void RefreshEditButtons()
         {
             imageButtonLoadImage.Visibility = Visibility.Collapsed;
@@ -660,7 +660,7 @@ namespace LabelDesigner
             }
         }
 
-        // Called from LabelStrip after every change
+        // Called from UpdateLabelStrip after every change and from MainWindow.ShowFinalAdjustment
         public void UndoManagerLabelStripSaveState()
         {
             try
